@@ -8,7 +8,7 @@ namespace BlowMeUp
         /// </summary>
         static void Main(string[] args)
         {
-            using (Game1 game = new Game1())
+            using (Game1 game = new Game1(args))
             {
                 game.Run();
             }

@@ -70,9 +70,9 @@ namespace BlowMeUp
 
         public static void PlayCowSound()
         {
-            // Starts the 100 ms cooldown but queues no sound.
             if (m_cowTimer <= 0)
             {
+                SoundManager.AddSoundToPlay(m_cows[RandomGen.GetRandInt(0, m_cows.Count)], 2.0f, 0f, 0);
                 m_cowTimer = 100;
             }
         }

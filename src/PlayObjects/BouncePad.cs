@@ -66,7 +66,7 @@ namespace PlayObjects
             if (fixtureB.CollisionCategories == PhysicsObjectManager.WallCollisionGroup())
             {
                 //wall reverses velocity.
-                if (m_collisionDir.X != 0)
+                if (Math.Abs(m_collisionDir.X) > Math.Abs(m_collisionDir.Y))
                 {
                     // Only a body moving with the same sign as m_collisionDir is reversed. A body
                     // already sent back is not flipped again while it still overlaps the sensor.
@@ -133,8 +133,7 @@ namespace PlayObjects
             {
                 Vector2 playerVel = m_scene.GetPlayer().GetPhysicsObj().Velocity;
 
-                // For the player the dominant axis of m_collisionDir decides, not an exact zero
-                // test.
+                // The dominant axis of m_collisionDir decides, as for walls above.
                 if (Math.Abs(m_collisionDir.X) > Math.Abs(m_collisionDir.Y))
                 {
                     if (Math.Sign(m_collisionDir.X) == Math.Sign(playerVel.X))

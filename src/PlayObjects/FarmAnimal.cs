@@ -80,9 +80,8 @@ namespace PlayObjects
                 m_objs.Add(PhysicsObjectManager.CreatePhysicalRepresentation(pos + new Vector2(60, -20), m_sprs[1].SurfaceScale * 0.8f, PhysicsObjectManager.WallCollisionGroup(), true));
                 m_objs.Add(PhysicsObjectManager.CreatePhysicalRepresentation(pos + new Vector2(-30, 35), m_sprs[2].SurfaceScale * 0.8f, PhysicsObjectManager.WallCollisionGroup(), true));
                 m_objs.Add(PhysicsObjectManager.CreatePhysicalRepresentation(pos + new Vector2(25, 35), m_sprs[3].SurfaceScale * 0.8f, PhysicsObjectManager.WallCollisionGroup(), true));
-                // This limb uses the size of sprite 3, and there are 5 sprites for 5 bodies, so
-                // sprite i follows body i in Update.
-                m_objs.Add(PhysicsObjectManager.CreatePhysicalRepresentation(pos + new Vector2(-46, 10), m_sprs[3].SurfaceScale * 0.8f, PhysicsObjectManager.WallCollisionGroup(), true));
+                // There are 5 sprites for 5 bodies, so sprite i follows body i in Update.
+                m_objs.Add(PhysicsObjectManager.CreatePhysicalRepresentation(pos + new Vector2(-46, 10), m_sprs[4].SurfaceScale * 0.8f, PhysicsObjectManager.WallCollisionGroup(), true));
 
                 m_joints = new List<RevoluteJoint>();
                 m_joints.Add(m_objs[0].RevoluteAttach(m_objs[1], m_objs[1].Position));

@@ -6,7 +6,6 @@ using FarseerPhysics.Collision.Shapes;
 using System;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Common;
-using FarseerPhysics.Common.PolygonManipulation;
 using PhysicsHandler;
 using FarseerPhysics.Dynamics.Contacts;
 namespace PlayObjects

@@ -42,7 +42,7 @@ namespace PlayObjects
                     // Each tile gets its own depth, lower the further right or down it sits.
                     m_spr[x].Add(TextureContainer.GetSprite("images/spritesheet1",
                         new Rectangle(26, 686, 90, 90), 
-                        pos, -pos.X - x - pos.Y - y - 1000f));
+                        pos + (new Vector2(x, y) * 64), -pos.X - x - pos.Y - y - 1000f));
                     m_obj[x].Add(PhysicsObjectManager.CreatePhysicalRepresentation(
                         pos + (new Vector2(x, y) * 64),
                         new Vector2(64,64), Category.All, true));

@@ -179,7 +179,7 @@ namespace PlayObjects
         {
             m_faces = new List<SpriteInstance>();
             m_pupils = new List<SpriteInstance>();
-            if(type == PLAYER_TYPE.DEFAULT)
+            if(type == PLAYER_TYPE.PERSON)
             {
                 m_sprs = new List<SpriteInstance>();
                 m_sprs.Add(TextureContainer.GetSprite("images/spritesheet1", new Rectangle(140, 160, 47, 38), pos, 400));
@@ -529,7 +529,7 @@ namespace PlayObjects
         /// </summary>
         public void ApplyImpulse(Vector2 v)
         {   
-            if(m_type == PLAYER_TYPE.DEFAULT)
+            if(m_type == PLAYER_TYPE.PERSON)
             {
                 m_fHealth -= v.Length() / 100;
                 DecomposeBody();
@@ -691,7 +691,7 @@ namespace PlayObjects
                 {
                     // Sprite 1 is the head on the default figure. It can be swapped for an
                     // alternate face while the body moves.
-                    if (m_type == PLAYER_TYPE.DEFAULT && i == 1)
+                    if (m_type == PLAYER_TYPE.PERSON && i == 1)
                     {
                         int iFace = 0;
                         int iPupil = 0;
@@ -966,12 +966,12 @@ namespace PlayObjects
                 }
                 else if (m_bIsCharging)
                 {
-                    if (m_type == PLAYER_TYPE.DEFAULT || m_type == PLAYER_TYPE.PIG)
+                    if (m_type == PLAYER_TYPE.PERSON || m_type == PLAYER_TYPE.PIG)
                     {
                         // Gore count is width / 30, clamped to 2 through 14. Example: width 300
                         // gives 10.
                         int ibloodsplodes = Math.Max(2, Math.Min(14, (int)(m_aura.WidthScale / 30)));
-                        if (m_type == PLAYER_TYPE.DEFAULT)
+                        if (m_type == PLAYER_TYPE.PERSON)
                         {
                             for (int i = 0; i < ibloodsplodes; i++)
                             {
@@ -994,7 +994,7 @@ namespace PlayObjects
                     m_meter.ActivateExplosion();
                     // Sensor radius is width / 2 and push power is 2 * width.
                     GenerateExplodeObj(m_aura.Position, m_aura.WidthScale / 2, 2 * m_aura.WidthScale);
-                    if (m_type == PLAYER_TYPE.DEFAULT)
+                    if (m_type == PLAYER_TYPE.PERSON)
                     {
                         // The default figure takes damage from its own blasts: width / 20.
                         // Example: width 300 costs 15 health.

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using System.IO;
-using FarseerPhysics.DebugViews;
 
 using PlayObjects;
 
@@ -167,7 +166,7 @@ namespace Screens
             { m_player.Color = Color.HotPink; }
             if (loader.PlayerType == PLAYER_TYPE.PIG)
             { m_player.Color = Color.DeepPink; }
-            if (loader.PlayerType == PLAYER_TYPE.TNT)
+            if (loader.PlayerType == PLAYER_TYPE.PERSON)
             { m_player.Color = Color.Lime; }
 
             // load ingame objects
@@ -194,9 +193,7 @@ namespace Screens
                             new Rectangle(81, 483, 59, 59), new Vector2(tx, ty), 200));
                         int rot = loader.FacingDirections[0];
                         loader.FacingDirections.RemoveAt(0);
-                        // This is a raw quarter-turn count, not radians, unlike PLANK and FAN
-                        // below.
-                        m_objects.Last().Rotation = rot;
+                        m_objects.Last().Rotation = rot * (float)Math.PI / 2;
                         break;
                     case ((int)OBJECT_TYPE.PLANK):
                         int rotation = loader.FacingDirections[0];
@@ -258,7 +255,7 @@ namespace Screens
                             // 192x64 pixels.
                             m_objects.Last().SurfaceScale = loader.PlatformScales[0] * 64;
                             m_objects.Last().Color = Color.LightCoral;
-                            m_objects.Last().Origin -= m_objects.Last().SurfaceScale/2 + ( 0.5f * new Vector2(64, 64));
+                            m_objects.Last().Origin = -m_objects.Last().SurfaceScale/2 + ( 0.5f * new Vector2(64, 64));
                         m_platformTimers.Add(loader.PlatformTimes[0]);
                         // The ghost marks the platform's destination. It is drawn faded, and its
                         // timer shares its index.
