@@ -73,5 +73,27 @@ namespace BlowMeUp.Tests
             Assert.True(scene.Won);
             Assert.InRange(scene.GetPlayer().Position.Y, 500, 530);
         }
+
+        [Fact]
+        public void ABlastBlowsUpTheLastFarmAnimalAndThatWins()
+        {
+            string path = Play.WriteLevel("chicken.lev", 7, 10, (x, y) => 0, 0, new Vector2(192, 500), (5, new Vector2(256, 500)));
+            ControlManager.ActiveMenuIndex = 0;
+            Scene scene = new Scene(path, 1);
+            for (int i = 0; i < 60; i++)
+            {
+                Step(scene);
+            }
+            Assert.False(scene.Won);
+            for (int i = 0; i < 50; i++)
+            {
+                Step(scene, Keys.Space);
+            }
+            for (int i = 0; i < 5; i++)
+            {
+                Step(scene);
+            }
+            Assert.True(scene.Won);
+        }
     }
 }

@@ -97,9 +97,11 @@ namespace BlowMeUp.Tests
         }
 
         /// <summary>
-        /// Writes a version 3 level: a walled w x h box, cells from the callback, no objects.
+        /// Writes a version 3 level: a walled w x h box, cells from the callback, and objects of
+        /// the types that carry no extra data.
         /// </summary>
-        public static string WriteLevel(string name, int w, int h, Func<int, int, byte> cell, byte playerType, Vector2 player)
+        public static string WriteLevel(string name, int w, int h, Func<int, int, byte> cell, byte playerType, Vector2 player,
+            params (int type, Vector2 pos)[] objects)
         {
             string path = Path.Combine(Path.GetTempPath(), name);
             using (var writer = new BinaryWriter(File.Create(path)))
@@ -117,7 +119,13 @@ namespace BlowMeUp.Tests
                 writer.Write(playerType);
                 writer.Write(player.X);
                 writer.Write(player.Y);
-                writer.Write(0);
+                writer.Write(objects.Length);
+                foreach (var o in objects)
+                {
+                    writer.Write(o.type);
+                    writer.Write(o.pos.X);
+                    writer.Write(o.pos.Y);
+                }
                 writer.Write((byte)0);
             }
             return path;

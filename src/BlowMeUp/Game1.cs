@@ -69,7 +69,7 @@ namespace BlowMeUp
 
         protected override void Draw(GameTime gameTime)
         {
-            GraphicsDevice.Clear(Color.Black);
+            GraphicsDevice.Clear(Color.CornflowerBlue);
             ScreenStorage.Draw(m_time);
             ParticleManager.Draw(m_time);
             SceneRenderer.Render();

@@ -100,8 +100,8 @@ namespace Screens
             m_stars[1].Draw( gameTime );
             m_stars[2].Draw( gameTime );
 
-            SceneRenderer.DrawStringCentered(fonts.scorefont, m_title, m_bg.Position - new Vector2(0, 140), Color.Black, 2000 );
-            SceneRenderer.DrawStringCentered(fonts.scorefont, m_fuelUsed, m_bg.Position, Color.Black, 2000);
+            SceneRenderer.DrawStringCentered(fonts.scorefont, m_title, m_bg.Position - new Vector2(0, 140), Color.Black, 3002);
+            SceneRenderer.DrawStringCentered(fonts.scorefont, m_fuelUsed, m_bg.Position, Color.Black, 3002);
 
             for (int i = 0; i < m_options.Count; i++)
             {
@@ -111,7 +111,7 @@ namespace Screens
                 {
                     col = Color.Lime;
                 }
-                SceneRenderer.DrawStringCentered(fonts.scorefont, m_options[i], m_bg.Position + new Vector2(50, 100 + i * 30), col, 2000);
+                SceneRenderer.DrawStringCentered(fonts.scorefont, m_options[i], m_bg.Position + new Vector2(50, 100 + i * 30), col, 3002);
             }
 
 
