@@ -14,12 +14,26 @@ namespace BlowMeUp.Tests
     public class LevelTests
     {
         [Fact]
-        public void EveryListedLevelLoads()
+        public void EveryListedLevelLoadsAndIsWonByALaunchAlongTheFloor()
         {
+            ControlManager.ActiveMenuIndex = 0;
             foreach (LevelData level in SaveManager.LevelData)
             {
                 Scene scene = new Scene(level.LevelName, 1);
-                Assert.False(scene.Won);
+                for (int i = 0; i < 40; i++)
+                {
+                    PlayTests.Step(scene);
+                }
+                for (int i = 0; i < 40; i++)
+                {
+                    PlayTests.Step(scene, Keys.Space, Keys.D);
+                }
+                PlayTests.Step(scene, Keys.D);
+                for (int i = 0; i < 200 && !scene.Won; i++)
+                {
+                    PlayTests.Step(scene);
+                }
+                Assert.True(scene.Won, level.LevelName);
             }
         }
 

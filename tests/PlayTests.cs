@@ -17,7 +17,7 @@ namespace BlowMeUp.Tests
             return new Scene(path, 1);
         }
 
-        static void Step(Scene scene, params Keys[] keys)
+        public static void Step(Scene scene, params Keys[] keys)
         {
             ControlManager.Update(new KeyboardState(keys), new MouseState(), new GamePadState[4]);
             scene.HandleInput(Play.Tick);

@@ -15,8 +15,8 @@ namespace MusicPlayer
         static bool m_bRepeat;
 
         /// <summary>
-        /// Replaces the playing list and starts it; shuffle picks each next track at random, and
-        /// repeat starts the list again after its last track.
+        /// Replaces the playing list and starts it; shuffle picks each track at random, and repeat
+        /// starts the list again after as many tracks as it holds.
         /// </summary>
         public static void Initialize(List<string> songs, bool shuffle, bool repeat)
         {
@@ -28,7 +28,6 @@ namespace MusicPlayer
             m_bShuffle = shuffle;
             m_bRepeat = repeat;
             m_iIndex = -1;
-            m_current = null;
             PlayNext();
         }
 
@@ -46,12 +45,17 @@ namespace MusicPlayer
         static void PlayNext()
         {
             m_current = null;
-            if (m_songs.Count == 0 || (!m_bRepeat && !m_bShuffle && m_iIndex + 1 >= m_songs.Count))
+            m_iIndex++;
+            if (m_iIndex >= m_songs.Count)
             {
-                return;
+                if (!m_bRepeat || m_songs.Count == 0)
+                {
+                    return;
+                }
+                m_iIndex = 0;
             }
-            m_iIndex = m_bShuffle ? RandomGen.GetRandInt(0, m_songs.Count) : (m_iIndex + 1) % m_songs.Count;
-            m_current = SoundManager.GetSoundEffect(m_songs[m_iIndex]).CreateInstance();
+            int track = m_bShuffle ? RandomGen.GetRandInt(0, m_songs.Count) : m_iIndex;
+            m_current = SoundManager.GetSoundEffect(m_songs[track]).CreateInstance();
             m_current.Play();
         }
     }
