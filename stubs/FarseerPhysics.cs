@@ -28,7 +28,11 @@ namespace FarseerPhysics
         /// <summary>Most substeps that speed alone may ask of one step.</summary>
         public const int MaxSubSteps = 8;
         public const int PositionIterations = 6;
-        public const int VelocityIterations = 6;
+        /// <summary>Passes with no impulses kept from the last step: a stack needs many to come to rest.</summary>
+        public const int VelocityIterations = 30;
+
+        /// <summary>Overlap that the push-out leaves between two dynamic bodies, in body units.</summary>
+        public const float LinearSlop = 0.005f;
 
         /// <summary>Coulomb friction of every contact.</summary>
         public const float Friction = 0.4f;
@@ -1030,7 +1034,10 @@ namespace FarseerPhysics.Dynamics.Contacts
             }
             Normal = n;
             m_touching = true;
-            Vector2 push = n * depth / (wa + wb);
+            // Two dynamic bodies keep a slop of overlap, else one resting on the other falls with
+            // it untouched; against a fixed body the push is whole, so nothing catches on tile seams.
+            float slop = wa > 0 && wb > 0 ? Settings.LinearSlop : 0;
+            Vector2 push = n * Math.Max(depth - slop, 0) / (wa + wb);
             a.Position -= push * wa;
             b.Position += push * wb;
         }

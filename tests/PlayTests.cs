@@ -51,6 +51,24 @@ namespace BlowMeUp.Tests
         }
 
         [Fact]
+        public void OutOfFuelTheFigureComesToRestAndFails()
+        {
+            ControlManager.ActiveMenuIndex = 0;
+            Scene scene = new Scene(SaveManager.LevelData[0].LevelName, 1);
+            Player player = scene.GetPlayer();
+            for (int i = 0; i < 300 && player.FuelUsed < 1500; i++)
+            {
+                Step(scene, Keys.Space);
+            }
+            for (int i = 0; i < 300 && !Play.Field<bool>(player, "m_bHasFailed"); i++)
+            {
+                Step(scene);
+            }
+            Assert.True(Play.Field<bool>(player, "m_bHasFailed"));
+            Assert.False(scene.Won);
+        }
+
+        [Fact]
         public void ASpikePopsThePlayer()
         {
             Scene scene = Level("spike.lev", 3, 8, 3);

@@ -24,6 +24,8 @@ namespace BlowMeUp.Tests
             if (Game == null)
             {
                 Environment.CurrentDirectory = AppContext.BaseDirectory;
+                // The run keeps its saves in a store of its own, so a player's progress survives it.
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
                 Game = new Game1(new string[0]);
                 Game.RunOneFrame();
                 FirstScreen = ScreenStorage.Top;
@@ -38,7 +40,15 @@ namespace BlowMeUp.Tests
 
     public static class Play
     {
-        public static readonly TimeTracker Tick = new TimeTracker(16);
+        /// <summary>The frame Game1 hands on: MonoGame's fixed step of 1/60 s.</summary>
+        public static readonly TimeTracker Tick = GameStep();
+
+        static TimeTracker GameStep()
+        {
+            TimeTracker tick = new TimeTracker();
+            tick.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60)));
+            return tick;
+        }
 
         public static void Frame(params Keys[] keys)
         {
@@ -66,7 +76,7 @@ namespace BlowMeUp.Tests
 
         public static void Seconds(float seconds)
         {
-            for (int i = 0; i < seconds * 1000 / Tick.ElapsedMilli; i++)
+            for (int i = 0; i < seconds / Tick.FractionOfSecond; i++)
             {
                 Frame();
             }
