@@ -479,8 +479,11 @@ namespace FarseerPhysics.Dynamics
             }
             m_reported.Clear();
 
+            // Handlers may add bodies and joints; those join in from the next step.
+            Body[] bodies = m_bodies.ToArray();
+            Joint[] joints = m_joints.ToArray();
             float maxSpeed = 0;
-            foreach (Body b in m_bodies)
+            foreach (Body b in bodies)
             {
                 if (b.Enabled && !b.IsStatic)
                 {
@@ -494,15 +497,12 @@ namespace FarseerPhysics.Dynamics
             steps = Math.Max(steps, Math.Min(fastSteps, Settings.MaxSubSteps));
             for (int i = 0; i < steps; i++)
             {
-                SubStep(dt / steps);
+                SubStep(dt / steps, bodies, joints);
             }
         }
 
-        void SubStep(float h)
+        void SubStep(float h, Body[] bodies, Joint[] joints)
         {
-            // Handlers may add bodies and joints; those join in from the next substep.
-            Body[] bodies = m_bodies.ToArray();
-            Joint[] joints = m_joints.ToArray();
             for (int i = 0; i < bodies.Length; i++)
             {
                 bodies[i].m_index = i;

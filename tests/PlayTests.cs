@@ -113,5 +113,33 @@ namespace BlowMeUp.Tests
             }
             Assert.True(scene.Won);
         }
+
+        [Fact]
+        public void ABarrelSetOffByTheBlastPushesAPropOutOfReachOnce()
+        {
+            string path = Play.WriteLevel("barrel.lev", 14, 10, (x, y) => 0, 0, new Vector2(192, 500),
+                (0, new Vector2(262, 500)), (1, new Vector2(452, 500)));
+            ControlManager.ActiveMenuIndex = 0;
+            Scene scene = new Scene(path, 1);
+            var objects = Play.Field<System.Collections.Generic.List<GenSceneObject>>(scene, "m_objects");
+            var prop = Play.Field<PhysicsHandler.PhysicalRepresentation>(objects[1], "m_obj").GetGeom();
+            for (int i = 0; i < 60; i++)
+            {
+                Step(scene);
+            }
+            for (int i = 0; i < 50; i++)
+            {
+                Step(scene, Keys.Space, Keys.A);
+            }
+            Step(scene, Keys.A);
+            float speed = 0;
+            for (int i = 0; i < 10; i++)
+            {
+                Step(scene);
+                speed = System.Math.Max(speed, prop.LinearVelocity.Length());
+            }
+            float push = 600 / 100f / prop.Mass;
+            Assert.InRange(speed, push * 0.8f, push * 1.2f);
+        }
     }
 }

@@ -108,7 +108,7 @@ namespace BlowMeUp.Tests
 
         /// <summary>
         /// Writes a version 3 level: a walled w x h box, cells from the callback, and objects of
-        /// the types that carry no extra data.
+        /// the types that carry no extra data, or box props (type 1).
         /// </summary>
         public static string WriteLevel(string name, int w, int h, Func<int, int, byte> cell, byte playerType, Vector2 player,
             params (int type, Vector2 pos)[] objects)
@@ -135,6 +135,10 @@ namespace BlowMeUp.Tests
                     writer.Write(o.type);
                     writer.Write(o.pos.X);
                     writer.Write(o.pos.Y);
+                    if (o.type == 1)
+                    {
+                        writer.Write((byte)0);
+                    }
                 }
                 writer.Write((byte)0);
             }
