@@ -149,6 +149,26 @@ namespace BlowMeUp.Tests
         }
 
         [Fact]
+        public void ANewLevelWithNoTilesOrObjectsTakesTheirKeysAndSavesOneEmptyCell()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "empty.lev");
+            Play.ClearScreens();
+            new LevelEditor(path);
+            Play.Frame();
+            foreach (Keys key in new[] { Keys.Z, Keys.V, Keys.B, Keys.OemQuestion, Keys.F1, Keys.OemOpenBrackets })
+            {
+                Play.Press(key);
+            }
+            Play.Press(Keys.LeftShift, Keys.Left);
+            Play.Press(Keys.Space);
+
+            var level = new SceneLoader(path);
+            Assert.Equal(new Vector2(64, 64), level.SceneSize);
+            Assert.Empty(level.TilePositions);
+            Assert.Empty(level.ObjectTypes);
+        }
+
+        [Fact]
         public void LoadingAndSavingInTheEditorKeepsEveryObjectAndItsLook()
         {
             string path = EditAndSave();

@@ -89,9 +89,11 @@ namespace PlayObjects
 
             m_glow.Alpha = 0;
             // This sizes the bar and sets m_particlePos and m_particleSize, and the loop below
-            // re-hides the burst it starts. In bomb mode it already spends one share: with 3 bombs
-            // the meter starts at 2 icons and AmmoUsed at max/3.
+            // re-hides the burst it starts. The share it spends in bomb mode is given back, so
+            // the meter starts full.
             ActivateExplosion();
+            m_fCurAmmo = max_ammo;
+            AmmoUsed = 0;
             for (int i = 0; i < m_particleSprites.Count; i++)
             {
                 m_particleSprites[i].Alpha = 0;

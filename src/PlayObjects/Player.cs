@@ -568,6 +568,7 @@ namespace PlayObjects
                 m_disconnectedSpr.Add(m_sprs[i + 1]);
                 m_objs.RemoveAt(i + 1);
                 m_sprs.RemoveAt(i + 1);
+                m_startPos.RemoveAt(i + 1);
             }
             if(m_fHealth < 50 && m_joints.Count >= 4)
             {
@@ -583,6 +584,7 @@ namespace PlayObjects
                 m_disconnectedSpr.Add(m_sprs[i + 1]);
                 m_objs.RemoveAt(i + 1);
                 m_sprs.RemoveAt(i + 1);
+                m_startPos.RemoveAt(i + 1);
             }
             if (m_fHealth < 30 && m_joints.Count >= 3)
             {
@@ -598,6 +600,7 @@ namespace PlayObjects
                 m_disconnectedSpr.Add(m_sprs[i + 1]);
                 m_objs.RemoveAt(i + 1);
                 m_sprs.RemoveAt(i + 1);
+                m_startPos.RemoveAt(i + 1);
             }
 
             // The last break always takes joint 1 instead of a random one.
@@ -615,6 +618,7 @@ namespace PlayObjects
                 m_disconnectedSpr.Add(m_sprs[i + 1]);
                 m_objs.RemoveAt(i + 1);
                 m_sprs.RemoveAt(i + 1);
+                m_startPos.RemoveAt(i + 1);
             }
 
 

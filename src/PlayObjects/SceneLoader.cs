@@ -41,7 +41,7 @@ namespace PlayObjects
         public Vector2 SceneSize;
         public SceneLoader(string levelName)
         {
-            StreamReader s = new StreamReader(levelName);
+            using StreamReader s = new StreamReader(levelName);
             BinaryReader reader = new BinaryReader(s.BaseStream);
             TilePositions = new List<Vector2>();
             TileTypes = new List<byte>();

@@ -334,6 +334,8 @@ namespace Screens
                 if (m_tileLocations[i].Y / m_cursorTile.WidthScale > maxY)
                     maxY = (int)(m_tileLocations[i].Y / m_cursorTile.WidthScale);
             }
+            // With no tile painted the grid is the one empty cell at the origin.
+            if (m_tileLocations.Count == 0) { minX = minY = maxX = maxY = 0; }
 
             writer.Write((int)3);
             writer.Write((short)(maxX - minX + 1));
@@ -687,21 +689,20 @@ namespace Screens
                 {
                     if (ControlManager.KeyHeld(Keys.LeftShift) || ControlManager.KeyHeld(Keys.RightShift))
                     {
-                        if (ControlManager.KeyPressed(Keys.Left))
+                        // Acts on the most recently placed platform only, if there is one.
+                        if (m_ghostsPlatforms.Count > 0 && ControlManager.KeyPressed(Keys.Left))
                         {
-                            // Acts on the most recently placed platform only, so at least one
-                            // platform must exist.
                             m_ghostsPlatforms.Last().Position += new Vector2(-64, 0);
                         }
-                        if (ControlManager.KeyPressed(Keys.Right))
+                        if (m_ghostsPlatforms.Count > 0 && ControlManager.KeyPressed(Keys.Right))
                         {
                             m_ghostsPlatforms.Last().Position += new Vector2(64, 0);
                         }
-                        if (ControlManager.KeyPressed(Keys.Up))
+                        if (m_ghostsPlatforms.Count > 0 && ControlManager.KeyPressed(Keys.Up))
                         {
                             m_ghostsPlatforms.Last().Position += new Vector2(0, -64);
                         }
-                        if (ControlManager.KeyPressed(Keys.Down))
+                        if (m_ghostsPlatforms.Count > 0 && ControlManager.KeyPressed(Keys.Down))
                         {
                             m_ghostsPlatforms.Last().Position += new Vector2(0, 64);
                         }
@@ -726,11 +727,11 @@ namespace Screens
                         }
 
                     }
-                    if (ControlManager.KeyPressed(Keys.OemOpenBrackets))
+                    if (m_platformTimers.Count > 0 && ControlManager.KeyPressed(Keys.OemOpenBrackets))
                     {
                         m_platformTimers[m_platformTimers.Count - 1] -= 100;
                     }
-                    if (ControlManager.KeyPressed(Keys.OemCloseBrackets))
+                    if (m_platformTimers.Count > 0 && ControlManager.KeyPressed(Keys.OemCloseBrackets))
                     {
                         m_platformTimers[m_platformTimers.Count - 1] += 100;
                     }
@@ -756,39 +757,39 @@ namespace Screens
                     }
 
                 }
-                // Z, X, C and V aim the beam of the most recent fan: Z and X in quarter turns, C
-                // and V smoothly at 3 radians per second.
-                if (ControlManager.KeyPressed(Keys.Z))
+                // Z, X, C and V aim the beam of the most recent fan, if there is one: Z and X in
+                // quarter turns, C and V smoothly at 3 radians per second.
+                if (m_objectsGrav.Count > 0 && ControlManager.KeyPressed(Keys.Z))
                 { m_objectsGrav.Last().Rotation -= (float)Math.PI / 2; }
-                if (ControlManager.KeyPressed(Keys.X))
+                if (m_objectsGrav.Count > 0 && ControlManager.KeyPressed(Keys.X))
                 { m_objectsGrav.Last().Rotation += (float)Math.PI / 2; }
-                if (ControlManager.KeyHeld(Keys.C))
+                if (m_objectsGrav.Count > 0 && ControlManager.KeyHeld(Keys.C))
                 { m_objectsGrav.Last().Rotation -= gameTime.FractionOfSecond * 3; }
-                if (ControlManager.KeyHeld(Keys.V))
+                if (m_objectsGrav.Count > 0 && ControlManager.KeyHeld(Keys.V))
                 { m_objectsGrav.Last().Rotation += gameTime.FractionOfSecond * 3; }
-                // B, N, comma, period and question mark adjust the last minigun's three phase
-                // timers in steps of 100.
-                if (ControlManager.KeyPressed(Keys.B))
+                // B, N, M, comma, period and question mark adjust the last minigun's three phase
+                // timers in steps of 100, if there is one.
+                if (m_firstPhases.Count > 0 && ControlManager.KeyPressed(Keys.B))
                 {
                     m_firstPhases[m_firstPhases.Count - 1] -= 100;
                 }
-                if (ControlManager.KeyPressed(Keys.N))
+                if (m_firstPhases.Count > 0 && ControlManager.KeyPressed(Keys.N))
                 {
                     m_firstPhases[m_firstPhases.Count - 1] += 100;
                 }
-                if (ControlManager.KeyPressed(Keys.M))
+                if (m_secondPhases.Count > 0 && ControlManager.KeyPressed(Keys.M))
                 {
                     m_secondPhases[m_secondPhases.Count - 1] -= 100;
                 }
-                if (ControlManager.KeyPressed(Keys.OemComma))
+                if (m_secondPhases.Count > 0 && ControlManager.KeyPressed(Keys.OemComma))
                 {
                     m_secondPhases[m_secondPhases.Count - 1] += 100;
                 }
-                if (ControlManager.KeyPressed(Keys.OemPeriod))
+                if (m_thirdPhases.Count > 0 && ControlManager.KeyPressed(Keys.OemPeriod))
                 {
                     m_thirdPhases[m_thirdPhases.Count - 1] -= 100;
                 }
-                if (ControlManager.KeyPressed(Keys.OemQuestion))
+                if (m_thirdPhases.Count > 0 && ControlManager.KeyPressed(Keys.OemQuestion))
                 {
                     m_thirdPhases[m_thirdPhases.Count - 1] += 100;
                 }

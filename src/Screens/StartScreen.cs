@@ -167,7 +167,7 @@ namespace Screens
                 if (m_sprs[i].Position.X < SceneRenderer.GetCameraPosition().X - 640 - m_sprs[i].SurfaceScale.X / 2)
                 {
                     m_sprs[i].WidthScale = RandomGen.GetRand(m_sprs[0].GetSpriteImage().Width * .8f, m_sprs[0].GetSpriteImage().Width);
-                    m_sprs[i].Position = SceneRenderer.GetCameraPosition()+ new Vector2(SceneRenderer.GetScreenDim().X / 2 + m_sprs[i].SurfaceScale.X + RandomGen.GetRand(100,400));
+                    m_sprs[i].Position = SceneRenderer.GetCameraPosition()+ new Vector2(SceneRenderer.GetScreenDim().X / 2 + m_sprs[i].SurfaceScale.X + RandomGen.GetRand(100,400), 100);
                 }
             }
         }
