@@ -32,7 +32,7 @@ namespace PlayObjects
             m_spr.Alpha = 0.5f;
             m_obj = PhysicsObjectManager.CreatePhysicalRepresentation(pos,
                 new Vector2(64, 64),
-                (FarseerPhysics.Dynamics.Category)Int32.MaxValue,
+                Category.All,
                 true);
             m_obj.Static = true;
             // As a sensor the zone reports contacts without pushing back, so the player passes

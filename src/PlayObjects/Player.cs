@@ -562,7 +562,7 @@ namespace PlayObjects
 
                 // All category bits are set on the detached limb so it now collides as ordinary
                 // debris. Its handler is dropped, so it no longer reacts as part of the player.
-                m_objs[i + 1].CollisionCategory = (Category)int.MaxValue;
+                m_objs[i + 1].CollisionCategory = Category.All;
                 m_objs[i + 1].SetCollisionHandler(null);
                 m_disconnected.Add(m_objs[i + 1]);
                 m_disconnectedSpr.Add(m_sprs[i + 1]);
@@ -578,7 +578,7 @@ namespace PlayObjects
                 m_joints.RemoveAt(i);
                 m_angleJoints.RemoveAt(i);
 
-                m_objs[i + 1].CollisionCategory = (Category)int.MaxValue;
+                m_objs[i + 1].CollisionCategory = Category.All;
                 m_objs[i + 1].SetCollisionHandler(null);
                 m_disconnected.Add(m_objs[i + 1]);
                 m_disconnectedSpr.Add(m_sprs[i + 1]);
@@ -594,7 +594,7 @@ namespace PlayObjects
                 m_joints.RemoveAt(i);
                 m_angleJoints.RemoveAt(i);
 
-                m_objs[i + 1].CollisionCategory = (Category)int.MaxValue;
+                m_objs[i + 1].CollisionCategory = Category.All;
                 m_objs[i + 1].SetCollisionHandler(null);
                 m_disconnected.Add(m_objs[i + 1]);
                 m_disconnectedSpr.Add(m_sprs[i + 1]);
@@ -612,7 +612,7 @@ namespace PlayObjects
                 m_joints.RemoveAt(i);
                 m_angleJoints.RemoveAt(i);
 
-                m_objs[i+1].CollisionCategory = (Category)int.MaxValue;
+                m_objs[i+1].CollisionCategory = Category.All;
                 m_objs[i + 1].SetCollisionHandler(null);
                 m_disconnected.Add(m_objs[i + 1]);
                 m_disconnectedSpr.Add(m_sprs[i + 1]);
