@@ -218,7 +218,7 @@ namespace PlayObjects
             }
             m_fCurAmmo += amount;
 
-            m_fCurAmmo = (float)Math.Min(m_fCurAmmo,max_ammo);
+            m_fCurAmmo = Math.Min(m_fCurAmmo, max_ammo);
 
 
             // The foreground length follows cur/max. The image width is divided by max/SCALEMOD to

@@ -47,7 +47,7 @@ namespace PlayObjects
         /// </summary>
         public bool CollisionHandler(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
-            if (m_iTimer < (6) && m_scene.GetPlayer().GetPhysicsObj().GetGeom() == fixtureB.Body)
+            if (m_iTimer < 6 && m_scene.GetPlayer().GetPhysicsObj().GetGeom() == fixtureB.Body)
             {
                 m_iTimer = 6;
                 m_scene.GetPlayer().RespondExplode(this);
@@ -60,7 +60,7 @@ namespace PlayObjects
         {
             m_iTimer = 0;
             m_obj.Enabled = true;
-            m_spr.Color = Microsoft.Xna.Framework.Color.Red;
+            m_spr.Color = Color.Red;
             // The sprite width is the diameter, so a radius of 50 draws 100 wide.
             m_spr.WidthScale = Radius * 2;
         }
@@ -68,7 +68,7 @@ namespace PlayObjects
         /// This is the inverse of the physics object being enabled. Setting it to true also
         /// restores the small white idle look.
         /// </summary>
-        public Boolean IsActive // Is the bomb active?
+        public bool IsActive // Is the bomb active?
         {
             get
             {
@@ -81,7 +81,7 @@ namespace PlayObjects
                 if (value)
                 {
                     m_spr.WidthScale = 10;
-                    m_spr.Color = Microsoft.Xna.Framework.Color.White;
+                    m_spr.Color = Color.White;
                 }
             }
         }

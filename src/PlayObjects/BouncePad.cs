@@ -77,7 +77,7 @@ namespace PlayObjects
                         float vol = Math.Min(1.0f, (fixtureB.Body.LinearVelocity.Length() * 100) / 200.0f);
 
                         GenSceneObject obj = m_scene.GetGenSceneObject(fixtureB.Body);
-                        if (obj != null && obj is FarmAnimal)
+                        if (obj is FarmAnimal)
                         {
                             ((FarmAnimal)obj).ReverseVel(new Vector2(1, 0));
                         }
@@ -107,7 +107,7 @@ namespace PlayObjects
                         float vol = Math.Min(1.0f, (fixtureB.Body.LinearVelocity.Length() * 100) / 200.0f);
 
                         GenSceneObject obj = m_scene.GetGenSceneObject(fixtureB.Body);
-                        if (obj != null && obj is FarmAnimal)
+                        if (obj is FarmAnimal)
                         {
                             ((FarmAnimal)obj).ReverseVel(new Vector2(0, 1));
                         }

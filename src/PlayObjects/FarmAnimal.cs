@@ -152,7 +152,7 @@ namespace PlayObjects
                         // Random angle from 0 to 2π. The cosine term is negated after Abs, so the
                         // particle is always launched upward, with a speed of 500 to 700.
                         float angle = RandomGen.GetRand(0, MathHelper.TwoPi);
-                        ParticleManager.GetParticle().Initialize(m_particle, m_objs[0].Position, m_sprs[0].Depth, 10000, RandomGen.GetRand(500, 700) * new Vector2((float)(Math.Sin(angle)), -(float)Math.Abs(Math.Cos(angle))), true, Color.White, Color.White, m_particle.Width, m_particle.Width, false, new Vector2(0, 700), RandomGen.GetRand(0, MathHelper.Pi), 0, new Vector2(), true, RandomGen.GetRand(-2, 2));
+                        ParticleManager.GetParticle().Initialize(m_particle, m_objs[0].Position, m_sprs[0].Depth, 10000, RandomGen.GetRand(500, 700) * new Vector2((float)Math.Sin(angle), -(float)Math.Abs(Math.Cos(angle))), true, Color.White, Color.White, m_particle.Width, m_particle.Width, false, new Vector2(0, 700), RandomGen.GetRand(0, MathHelper.Pi), 0, new Vector2(), true, RandomGen.GetRand(-2, 2));
                     }
                     else
                     {
@@ -160,7 +160,7 @@ namespace PlayObjects
                         for (int i = 0; i < 10; i++)
                         {
                             float angle = RandomGen.GetRand(0, MathHelper.TwoPi);
-                            ParticleManager.GetParticle().Initialize(m_particle, m_objs[0].Position, m_sprs[0].Depth + RandomGen.GetRand(0, 0.1f), 10000, RandomGen.GetRand(500, 700) * new Vector2((float)(Math.Sin(angle)), -(float)Math.Abs(Math.Cos(angle))), true, Color.White, Color.White, m_particle.Width, m_particle.Width, false, new Vector2(0, 700), RandomGen.GetRand(0, MathHelper.Pi), 0, new Vector2(), true, RandomGen.GetRand(-2, 2));
+                            ParticleManager.GetParticle().Initialize(m_particle, m_objs[0].Position, m_sprs[0].Depth + RandomGen.GetRand(0, 0.1f), 10000, RandomGen.GetRand(500, 700) * new Vector2((float)Math.Sin(angle), -(float)Math.Abs(Math.Cos(angle))), true, Color.White, Color.White, m_particle.Width, m_particle.Width, false, new Vector2(0, 700), RandomGen.GetRand(0, MathHelper.Pi), 0, new Vector2(), true, RandomGen.GetRand(-2, 2));
                         }
                     }
                 }

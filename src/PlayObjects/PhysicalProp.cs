@@ -37,7 +37,7 @@ namespace PlayObjects
         /// <summary>
         /// Returning true lets every contact resolve normally.
         /// </summary>
-        public bool CollisionResponse(Fixture fixtureA, Fixture fixtureB, FarseerPhysics.Dynamics.Contacts.Contact contact)
+        public bool CollisionResponse(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
             // Collission response
             return true;
@@ -48,7 +48,7 @@ namespace PlayObjects
 
         public override bool HasBody(Body b)
         {
-            return (m_obj.GetGeom() == b);
+            return m_obj.GetGeom() == b;
         }
 
         public override void Draw(TimeTracker gameTime)

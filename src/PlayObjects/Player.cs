@@ -415,7 +415,7 @@ namespace PlayObjects
                 // Spawns one rising particle for every full 30 ms that has passed, so the rate
                 // doesn't depend on frame rate. Leftover time carries over to the next frame.
                 m_iTimer += gameTime.ElapsedMilli;
-                while (m_iTimer > (30))
+                while (m_iTimer > 30)
                 {
                     m_iTimer -= 30;
                     ParticleManager.GetParticle().Initialize(m_particle, new Vector2(RandomGen.GetRand(m_sprs[0].Position.X - m_sprs[0].SurfaceScale.X / 2, m_sprs[0].Position.X + m_sprs[0].SurfaceScale.X / 2),
@@ -538,7 +538,7 @@ namespace PlayObjects
             Vector2 impv = v / 100;
             for (int i = 0; i < m_objs.Count; i++)
             {
-                m_objs[i].GetGeom().ApplyLinearImpulse(impv * 1 / m_objs.Count);           
+                m_objs[i].GetGeom().ApplyLinearImpulse(impv / m_objs.Count);           
             }
         }
 
@@ -812,7 +812,7 @@ namespace PlayObjects
                         m_failBack.SurfaceScale = new Vector2(620, 100) / SceneRenderer.GetCameraZoom();
                         m_failBack.Position = SceneRenderer.GetCameraPosition();
                         m_failBack.Draw(gameTime);
-                        SceneRenderer.DrawStringCentered(fonts.Main, m_failText, SceneRenderer.GetCameraPosition(), Microsoft.Xna.Framework.Color.Black, 10000);
+                        SceneRenderer.DrawStringCentered(fonts.Main, m_failText, SceneRenderer.GetCameraPosition(), Color.Black, 10000);
                     }
                 }
                 else

@@ -198,7 +198,7 @@ namespace PlayObjects
                 // rescaled to keep the same on-screen distance. For example, an offset of 100 at
                 // scale 0.5 (50 on screen) becomes about 83 at scale 0.6.
                 Vector2 movedCamOffset = m_camOffset * m_fScale;
-                m_fScale = Math.Min(1, m_fScale + ((float)gameTime.FractionOfSecond * 2));
+                m_fScale = Math.Min(1, m_fScale + (gameTime.FractionOfSecond * 2));
                 m_camOffset = movedCamOffset / m_fScale;
             }
 
@@ -262,7 +262,7 @@ namespace PlayObjects
             if (!m_player.IsCharging && ControlManager.RightStick(ControlManager.ActiveMenuIndex).Length() > .1f)
             {
 
-                Vector2 amt = ControlManager.RightStick(ControlManager.ActiveMenuIndex) * 1200f * (float)gameTime.FractionOfSecond;
+                Vector2 amt = ControlManager.RightStick(ControlManager.ActiveMenuIndex) * 1200f * gameTime.FractionOfSecond;
                 amt.Y = -amt.Y;
                 m_camOffset += amt;
             }
@@ -282,7 +282,7 @@ namespace PlayObjects
                         {
                             amt = m_camOffset.Length() * 4;
                         }
-                        Vector2 amt2 = Vector2.Normalize(m_camOffset) * (float)gameTime.FractionOfSecond * amt;
+                        Vector2 amt2 = Vector2.Normalize(m_camOffset) * gameTime.FractionOfSecond * amt;
 
 
                         // If the step would cross zero on either axis, the offset snaps to zero
@@ -303,15 +303,15 @@ namespace PlayObjects
 
             if (ControlManager.HoldingButton(ControlManager.ActiveMenuIndex, Buttons.DPadUp))
             {
-                m_fScale = Math.Min(1, m_fScale + (float)gameTime.FractionOfSecond);
+                m_fScale = Math.Min(1, m_fScale + gameTime.FractionOfSecond);
             }
             else if (ControlManager.HoldingButton(ControlManager.ActiveMenuIndex, Buttons.DPadDown))
             {
                 // Zooming out stops where the whole scene fits, clamped between 0.3 and 0.7. For
                 // example, a 720-high screen on a 1280-high scene gives 0.5625.
-                float minFscale = Math.Max(0.3f, Math.Min(.7f, Math.Min((float)SceneRenderer.GetScreenDim().Y / m_sceneSize.Y, (float)SceneRenderer.GetScreenDim().X / m_sceneSize.X)));
+                float minFscale = Math.Max(0.3f, Math.Min(.7f, Math.Min(SceneRenderer.GetScreenDim().Y / m_sceneSize.Y, SceneRenderer.GetScreenDim().X / m_sceneSize.X)));
 
-                m_fScale = Math.Max(minFscale, m_fScale - (float)gameTime.FractionOfSecond);
+                m_fScale = Math.Max(minFscale, m_fScale - gameTime.FractionOfSecond);
             }
         }
 
@@ -330,7 +330,7 @@ namespace PlayObjects
             m_player.Pop();
         }
 
-        public Boolean Won
+        public bool Won
         {
             get
             {
@@ -380,11 +380,11 @@ namespace PlayObjects
             // size on each axis.
             if ((m_player.Position + m_camOffset).X > m_sceneSize.X)
             {
-                m_camOffset.X = (float)m_sceneSize.X - m_player.Position.X;
+                m_camOffset.X = m_sceneSize.X - m_player.Position.X;
             }
             if ((m_player.Position + m_camOffset).Y > m_sceneSize.Y)
             {
-                m_camOffset.Y = (float)m_sceneSize.Y - m_player.Position.Y;
+                m_camOffset.Y = m_sceneSize.Y - m_player.Position.Y;
             }
             if ((m_player.Position + m_camOffset).X < 0)
             {

@@ -119,7 +119,7 @@ namespace PlayObjects
             int num = reader.ReadInt32();
             for (int i = 0; i < num; i++)
             {
-                int type2 = (int)reader.ReadInt32();
+                int type2 = reader.ReadInt32();
                 float x = reader.ReadSingle();
                 float y = reader.ReadSingle();
                 
@@ -136,15 +136,15 @@ namespace PlayObjects
                     case 1:
                         // Older files still get an entry, so FacingDirections keeps one value per
                         // type 1, 2 and 3 object, as LoadLevel expects.
-                        if (iVersionNum >= 3) FacingDirections.Add((int)reader.ReadByte());
+                        if (iVersionNum >= 3) FacingDirections.Add(reader.ReadByte());
                         else FacingDirections.Add(0);
                         break;
                     case 2:
-                        FacingDirections.Add((int)reader.ReadByte());
+                        FacingDirections.Add(reader.ReadByte());
                         break;
                     case 3:
                         {
-                            FacingDirections.Add((int)reader.ReadByte());
+                            FacingDirections.Add(reader.ReadByte());
                             Vector2 dir = new Vector2(reader.ReadSingle(), reader.ReadSingle());
                             GravityDirections.Add(dir);
                         } break;

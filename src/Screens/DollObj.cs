@@ -128,7 +128,7 @@ namespace Screens
                 }
                 // Moves at 100 units a second, or 500 when more than 150 away. Normalize never
                 // sees a zero vector here because the length exceeds 20.
-                m_relativeObjPos += (gameTime.FractionOfSecond * Microsoft.Xna.Framework.Vector2.Normalize(m_relativeGoal - m_relativeObjPos) * speed * 100);
+                m_relativeObjPos += (gameTime.FractionOfSecond * Vector2.Normalize(m_relativeGoal - m_relativeObjPos) * speed * 100);
                 m_objs[0].Position = SceneRenderer.GetCameraPosition() + m_offset + m_relativeObjPos;
                 // Turns 0.5 radians a second toward goalAng, and only while moving. It stops
                 // within 0.04 of the goal angle.

@@ -588,9 +588,9 @@ namespace Screens
             // If its an int, its the start of a new level
             else
             {
-                Int32 level = 0;
+                int level = 0;
                 // A parsed index goes straight into m_levelNames; it is not range checked.
-                if (Int32.TryParse(applicatorInfo, out level))
+                if (int.TryParse(applicatorInfo, out level))
                 {
                     m_iLevel = level;
 

@@ -182,12 +182,12 @@ namespace Screens
                 m_objectTypes.Add(t);
                 switch (t)
                 {
-                    case ((int)OBJECT_TYPE.SPIKES):
+                    case (int)OBJECT_TYPE.SPIKES:
                         m_objects.Add(
                             TextureContainer.GetSprite("images/spritesheet1",
                             new Rectangle(23, 565, 69, 95), new Vector2(tx, ty), 200));
                         break;
-                    case ((int)OBJECT_TYPE.TNT):
+                    case (int)OBJECT_TYPE.TNT:
                         m_objects.Add(
                             TextureContainer.GetSprite("images/spritesheet1",
                             new Rectangle(81, 483, 59, 59), new Vector2(tx, ty), 200));
@@ -195,7 +195,7 @@ namespace Screens
                         loader.FacingDirections.RemoveAt(0);
                         m_objects.Last().Rotation = rot * (float)Math.PI / 2;
                         break;
-                    case ((int)OBJECT_TYPE.PLANK):
+                    case (int)OBJECT_TYPE.PLANK:
                         int rotation = loader.FacingDirections[0];
                         loader.FacingDirections.RemoveAt(0);
                         m_objects.Add(
@@ -205,7 +205,7 @@ namespace Screens
                         // example, 1 gives π/2.
                         m_objects.Last().Rotation = rotation * (float)Math.PI / 2;
                         break;
-                    case ((int)OBJECT_TYPE.FAN):
+                    case (int)OBJECT_TYPE.FAN:
                         int rot1 = loader.FacingDirections[0];
                         loader.FacingDirections.RemoveAt(0);
                         Vector2 vec = loader.GravityDirections[0];
@@ -225,7 +225,7 @@ namespace Screens
                         // beam saved at rotation r reloads pointing the same way.
                         m_objectsGrav.Last().Rotation = (float)Math.PI / 2 + MathTools.VectorTools.GetAngleFromVector(vec);
                         break;
-                    case ((int)OBJECT_TYPE.AMMO):
+                    case (int)OBJECT_TYPE.AMMO:
                         bool randF = loader.AmmoFloating[0];
                         loader.AmmoFloating.RemoveAt(0);
                         m_objects.Add(
@@ -236,17 +236,17 @@ namespace Screens
                         if(randF)
                             m_objects.Last().Rotation += (float)(Math.PI / 2);
                         break;
-                    case ((int)OBJECT_TYPE.GOAL):
+                    case (int)OBJECT_TYPE.GOAL:
                         m_objects.Add(
                             TextureContainer.GetSprite("images/spritesheet1",
                             new Rectangle(785, 110, 52, 61), new Vector2(tx, ty), 200));
                         break;
-                    case ((int)OBJECT_TYPE.HELICOPTER):
+                    case (int)OBJECT_TYPE.HELICOPTER:
                         m_objects.Add(
                             TextureContainer.GetSprite("images/spritesheet1",
                             new Rectangle(765, 182, 112, 112), new Vector2(tx, ty), 200));
                         break;
-                    case ((int)OBJECT_TYPE.MOVING_PLATFORM):
+                    case (int)OBJECT_TYPE.MOVING_PLATFORM:
 
                         m_objects.Add(
                             TextureContainer.GetSprite("images/whitesquare",
@@ -269,14 +269,14 @@ namespace Screens
                         loader.PlatformTimes.RemoveAt(0);
                         loader.PlatformDestinations.RemoveAt(0);
                         break;
-                    case ((int)OBJECT_TYPE.BLOCK):
+                    case (int)OBJECT_TYPE.BLOCK:
                         m_objects.Add(
                             TextureContainer.GetSprite("images/whitesquare",
                             new Vector2(tx, ty), 200));
                         m_objects.Last().SurfaceScale = new Vector2(1, 1) * 64;
                         m_objects.Last().Color = Color.MistyRose;
                         break;
-                    case ((int)OBJECT_TYPE.MINIGUN):
+                    case (int)OBJECT_TYPE.MINIGUN:
                         m_objects.Add(
                             TextureContainer.GetSprite("images/whitesquare",
                             new Vector2(tx, ty), 200));
@@ -293,7 +293,7 @@ namespace Screens
                         break;
 
 
-                    case ((int)OBJECT_TYPE.PHASE_BLOCK):
+                    case (int)OBJECT_TYPE.PHASE_BLOCK:
                         m_objects.Add(
                             TextureContainer.GetSprite("images/whitesquare",
                             new Vector2(tx, ty), 200));
@@ -337,7 +337,7 @@ namespace Screens
             // With no tile painted the grid is the one empty cell at the origin.
             if (m_tileLocations.Count == 0) { minX = minY = maxX = maxY = 0; }
 
-            writer.Write((int)3);
+            writer.Write(3);
             writer.Write((short)(maxX - minX + 1));
             writer.Write((short)(maxY - minY + 1));
 
@@ -396,8 +396,8 @@ namespace Screens
             // Subtracts the same pixel offset used for tiles so the player keeps its place
             // relative to the grid. For example, minX = -2 with 64-pixel tiles shifts every x by
             // +128.
-            writer.Write(((float)m_player.Position.X - ((float)minX * m_cursorTile.WidthScale)));
-            writer.Write(((float)m_player.Position.Y - ((float)minY * m_cursorTile.WidthScale)));
+            writer.Write(m_player.Position.X - minX * m_cursorTile.WidthScale);
+            writer.Write(m_player.Position.Y - minY * m_cursorTile.WidthScale);
 
             // k, j and t walk the fan, platform and minigun side lists. Each advances only when
             // its type is met, which relies on the side lists being in the same order as
@@ -407,8 +407,8 @@ namespace Screens
             for (i = 0; i < m_objects.Count; i++)
             {
                 writer.Write(m_objectTypes[i]);
-                writer.Write(m_objects[i].Position.X - ((float)minX * m_cursorTile.WidthScale));
-                writer.Write(m_objects[i].Position.Y - ((float)minY * m_cursorTile.WidthScale));
+                writer.Write(m_objects[i].Position.X - minX * m_cursorTile.WidthScale);
+                writer.Write(m_objects[i].Position.Y - minY * m_cursorTile.WidthScale);
 
                 if (m_objectTypes[i] == (int)OBJECT_TYPE.TNT)
                 { writer.Write((byte)Math.Round(m_objects[i].Rotation / (Math.PI / 2))); }
@@ -434,8 +434,8 @@ namespace Screens
                     writer.Write(Math.Abs(m_objects[i].SurfaceScale.X / 64));
                     writer.Write(Math.Abs(m_objects[i].SurfaceScale.Y / 64));
                     // The destination is made relative to the grid in the same way as positions.
-                    writer.Write(m_ghostsPlatforms[j].Position.X - ((float)minX * m_cursorTile.WidthScale));
-                    writer.Write(m_ghostsPlatforms[j].Position.Y - ((float)minY * m_cursorTile.WidthScale));
+                    writer.Write(m_ghostsPlatforms[j].Position.X - minX * m_cursorTile.WidthScale);
+                    writer.Write(m_ghostsPlatforms[j].Position.Y - minY * m_cursorTile.WidthScale);
                     writer.Write(m_platformTimers[j]);
                     j++;
                 }

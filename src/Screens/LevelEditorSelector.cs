@@ -37,7 +37,7 @@ namespace Screens
 
             for (int i = 0; i < m_levelNames.Count; i++)
             {
-                Microsoft.Xna.Framework.Color color = Color.Black;
+                Color color = Color.Black;
 
                 if (i == m_iIndex)
                 {

@@ -35,7 +35,7 @@ namespace Screens
                     scale = new Vector2(0, 400);
                     pos = new Vector2(1000, 50);
                 }
-                m_objs.Add(PhysicsHandler.PhysicsObjectManager.CreatePhysicalRepresentation(scale, pos, FarseerPhysics.Dynamics.Category.All, true));
+                m_objs.Add(PhysicsObjectManager.CreatePhysicalRepresentation(scale, pos, FarseerPhysics.Dynamics.Category.All, true));
                 m_sprs.Add(TextureContainer.GetSprite( "images/whitesquare", scale, RandomGen.GetRand(0, 1000) ));
                 m_sprs.Last().Color = new Color(RandomGen.GetRand(0, 1), RandomGen.GetRand(0, 1), RandomGen.GetRand(0,1) );
                 // The sprite is drawn 2 units larger than the size it is given.
