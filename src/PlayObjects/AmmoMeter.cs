@@ -41,7 +41,7 @@ namespace PlayObjects
         private Scene m_scene;
 
         private int m_iNumBombs;
-        private List<SpriteInstance> m_sprIcons2;
+        private List<SpriteInstance> m_bombIcons;
 
         private string m_level;
 
@@ -63,10 +63,10 @@ namespace PlayObjects
             m_glow.Additive = true;
 
             m_sprIcon = TextureContainer.GetSprite("images/spritesheet1", new Rectangle(10, 224, 86, 92), new Vector2(), 1010);
-            m_sprIcons2 = new List<SpriteInstance>();
+            m_bombIcons = new List<SpriteInstance>();
             for (int i = 0; i < m_iNumBombs; i++)
             {
-                m_sprIcons2.Add((SpriteInstance)m_sprIcon.Clone());
+                m_bombIcons.Add((SpriteInstance)m_sprIcon.Clone());
             }
            
             m_particleSprites = new List<SpriteInstance>();
@@ -154,12 +154,12 @@ namespace PlayObjects
 
 
                 // Icon count is floor(cur/max·bombs), for example max 300, 3 bombs, cur 200 gives
-                // 2. Since cur never exceeds max, this never passes the end of m_sprIcons2.
+                // 2. Since cur never exceeds max, this never passes the end of m_bombIcons.
                 for (int i = 0; i < (int)(m_fCurAmmo / max_ammo * m_iNumBombs); i++)
                 {
-                    m_sprIcons2[i].WidthScale = m_sprIcon.WidthScale;
-                    m_sprIcons2[i].Position = m_sprIcon.Position + new Vector2(i * m_sprIcons2[i].WidthScale * 1.05f, 0);
-                    m_sprIcons2[i].Draw(gameTime);
+                    m_bombIcons[i].WidthScale = m_sprIcon.WidthScale;
+                    m_bombIcons[i].Position = m_sprIcon.Position + new Vector2(i * m_bombIcons[i].WidthScale * 1.05f, 0);
+                    m_bombIcons[i].Draw(gameTime);
                 }
             }
         }

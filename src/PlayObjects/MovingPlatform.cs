@@ -135,7 +135,7 @@ namespace PlayObjects
 
             // Speed covers the path out and back in one period. For example, 200 units over 4000
             // ms gives 400 / 4 = 100 units per second.
-            float length = (m_endPos - m_startPos).Length() * 2 / (m_endTime / 1000f);
+            float speed = (m_endPos - m_startPos).Length() * 2 / (m_endTime / 1000f);
             for (int x = 0; x < m_obj.Count; x++)
             {
                 for (int y = 0; y < m_obj[x].Count; y++)
@@ -145,7 +145,7 @@ namespace PlayObjects
                     if ((desiredPos + new Vector2(x * 64, y * 64) - m_obj[x][y].Position).Length() > 10f)
                     {
                         Vector2 dir = Vector2.Normalize(desiredPos + new Vector2(x*64, y*64) - m_obj[x][y].Position);
-                        m_obj[x][y].Velocity = length * dir;
+                        m_obj[x][y].Velocity = speed * dir;
                         m_spr[x][y].Position = m_obj[x][y].Position;
                     }
                 }

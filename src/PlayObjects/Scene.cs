@@ -122,12 +122,12 @@ namespace PlayObjects
                         m_objects.Add(new BouncePad(new Vector2(x, y), bounceDir, this));
                         break;
                     case 3: /// GRAVITYBUTTON
-                        int photonDir = loader.FacingDirections[0];
+                        int buttonDir = loader.FacingDirections[0];
                         loader.FacingDirections.RemoveAt(0);
 
                         Vector2 gravDir = loader.GravityDirections[0];
                         loader.GravityDirections.RemoveAt(0);
-                        m_objects.Add(new GravityButton(new Vector2(x, y), GRAV_AMOUNT * gravDir, photonDir, this));
+                        m_objects.Add(new GravityButton(new Vector2(x, y), GRAV_AMOUNT * gravDir, buttonDir, this));
                         break;
                     case 4: /// POD
                         bool floats = loader.AmmoFloating[0];
@@ -347,14 +347,14 @@ namespace PlayObjects
             // none are enabled.
             if (m_farmAnimals.Count > 0)
             {
-                bool flag = false;
+                bool animalsLeft = false;
                 int numAnimalsRemaining = 0;
                 for (int i = 0; i < m_farmAnimals.Count; ++i)
                 {
                     if (m_farmAnimals[i].IsEnabled)
                     {
                         numAnimalsRemaining++;
-                        flag = true;
+                        animalsLeft = true;
                     }
                 }
 
@@ -364,7 +364,7 @@ namespace PlayObjects
                     m_animalCounters = "Animals Remaining: " + numAnimalsRemaining;
                 }
 
-                if (!flag) WinLevel();
+                if (!animalsLeft) WinLevel();
             }
 
             for (int i = 0; i < m_objects.Count; ++i)

@@ -106,30 +106,29 @@ namespace PlayObjects
                 }
             }
 
-            PLAYER_TYPE type = PLAYER_TYPE.PERSON;
+            PlayerType = PLAYER_TYPE.PERSON;
             // Version 0 files have no player-type byte, so they default to PERSON.
             if (iVersionNum > 0)
             {
-                type = (PLAYER_TYPE)reader.ReadByte();
+                PlayerType = (PLAYER_TYPE)reader.ReadByte();
             }
-            PlayerType = type;
 
             PlayerPos = new Vector2(reader.ReadSingle(), reader.ReadSingle());
 
-            int num = reader.ReadInt32();
-            for (int i = 0; i < num; i++)
+            int objectCount = reader.ReadInt32();
+            for (int i = 0; i < objectCount; i++)
             {
-                int type2 = reader.ReadInt32();
+                int type = reader.ReadInt32();
                 float x = reader.ReadSingle();
                 float y = reader.ReadSingle();
                 
-                ObjectTypes.Add(type2);
+                ObjectTypes.Add(type);
                 ObjectPositions.Add(new Vector2(x, y));
 
 
                 // Each type's extra data must be read exactly, or every later record is
                 // misaligned. Types 0, 5, 6, 8, 10 and unknown types are read with no extra data.
-                switch (type2)
+                switch (type)
                 {
                     case 0:
                         break;

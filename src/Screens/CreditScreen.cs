@@ -10,10 +10,10 @@ namespace Screens
     {
         SpriteInstance m_spr;
         SpriteInstance m_spr2;
-        bool state;
+        bool m_bShowFirst;
         public CreditScreen() : base(false, true, false) 
         {
-            state = true;
+            m_bShowFirst = true;
             m_spr = TextureContainer.GetSprite("images/othergames",
                 SceneRenderer.GetCameraPosition(), 100000);
             m_spr2 = TextureContainer.GetSprite("images/othergames2",
@@ -27,7 +27,7 @@ namespace Screens
 
         public override void Draw(TimeTracker gameTime)
         {
-            if (state)
+            if (m_bShowFirst)
             {
                 m_spr.Draw(gameTime);
             }
@@ -47,7 +47,7 @@ namespace Screens
             } 
             else if (ControlManager.PressedActivate(ControlManager.ActiveMenuIndex))
             {
-                state = !state;
+                m_bShowFirst = !m_bShowFirst;
             }
         }
 

@@ -19,7 +19,7 @@ namespace Screens
         List<RevoluteJoint> m_joints;
         List<AngleJoint> m_angleJoints;
 
-        SpriteInstance m_spr2;
+        SpriteInstance m_notes;
 
         int m_impulseTimer;
         Vector2 goalPos;
@@ -57,10 +57,10 @@ namespace Screens
 
             // notex and notey pick a 291x244 cell. For example, notex 2 and notey 1 give a cell
             // starting at (582, 244).
-            m_spr2 = TextureContainer.GetSprite("images/dollNotes", new Rectangle(notex * 291, notey * 244, 291, 244),
+            m_notes = TextureContainer.GetSprite("images/dollNotes", new Rectangle(notex * 291, notey * 244, 291, 244),
                 pos,
                 4702);
-            m_spr2.Origin = new Vector2(250, 70);
+            m_notes.Origin = new Vector2(250, 70);
 
             m_objs = new List<PhysicalRepresentation>();
             m_objs.Add(PhysicsObjectManager.CreatePhysicalRepresentation(pos, m_sprs[0].SurfaceScale * 0.8f,
@@ -165,13 +165,13 @@ namespace Screens
                 m_sprs[i].Rotation = m_objs[i].Rotation;
             }
             // The notes sprite sits on part 1, turned 0.2 radians counterclockwise from it.
-            m_spr2.Position = m_sprs[1].Position;
-            m_spr2.Rotation = m_sprs[1].Rotation - 0.2f;
+            m_notes.Position = m_sprs[1].Position;
+            m_notes.Rotation = m_sprs[1].Rotation - 0.2f;
             for (int i = 0; i < m_sprs.Count; i++)
             {
                 m_sprs[i].Draw(gameTime);
             }
-            m_spr2.Draw(gameTime);
+            m_notes.Draw(gameTime);
         }
     }
 }

@@ -415,16 +415,16 @@ namespace Screens
                                 break;
                         }
 
-                        // Only these six levels get a doll that is not face up.
-                        bool ffaceup = (((m_iLevel != (int)BlowMeUp.LevelNames.Randhagfish)) &&
-                            ((m_iLevel != (int)BlowMeUp.LevelNames.Z2)) && 
-                            ((m_iLevel != (int)BlowMeUp.LevelNames.ZZT)) &&
-                            ((m_iLevel != (int)BlowMeUp.LevelNames.NOZONE)) && 
-                            ((m_iLevel != (int)BlowMeUp.LevelNames.ZZZZZ)) &&
-                            ((m_iLevel != (int)BlowMeUp.LevelNames.Reign)));
+                        // Only these six levels get the pig doll.
+                        bool isHuman = m_iLevel != (int)BlowMeUp.LevelNames.Randhagfish &&
+                            m_iLevel != (int)BlowMeUp.LevelNames.Z2 &&
+                            m_iLevel != (int)BlowMeUp.LevelNames.ZZT &&
+                            m_iLevel != (int)BlowMeUp.LevelNames.NOZONE &&
+                            m_iLevel != (int)BlowMeUp.LevelNames.ZZZZZ &&
+                            m_iLevel != (int)BlowMeUp.LevelNames.Reign;
 
                         // Starts 1000 units below the camera centre.
-                        m_doll = new DollObj(SceneRenderer.GetCameraPosition() + new Vector2(0, 1000), yp, xp, ffaceup);
+                        m_doll = new DollObj(SceneRenderer.GetCameraPosition() + new Vector2(0, 1000), yp, xp, isHuman);
                         // The fuel used is recorded before the menu is built, so a retry still
                         // saves this attempt.
                         BlowMeUp.SaveManager.SetLevelScore(m_iLevel, m_Scene.GetPlayer().FuelUsed);
@@ -570,14 +570,14 @@ namespace Screens
         /// Handles the message a closing screen returns: "Restart", "RestartGame", or a level index
         /// as text; any other text does nothing.
         /// </summary>
-        public override void OnRegainFocus(string applicatorInfo)
+        public override void OnRegainFocus(string info)
         {
-            if(applicatorInfo.Equals("Restart"))
+            if(info.Equals("Restart"))
             {
                 // Unlike a Back press, this restart does not keep camera scale and shows no tip.
                 m_Scene = new Scene(m_activeLevel, m_iLevel + 1);
             }
-            else if (applicatorInfo.Equals("RestartGame"))
+            else if (info.Equals("RestartGame"))
             {
                 // Pop self off screen storage
                 ScreenStorage.PopScreen("");
@@ -590,7 +590,7 @@ namespace Screens
             {
                 int level = 0;
                 // A parsed index goes straight into m_levelNames; it is not range checked.
-                if (int.TryParse(applicatorInfo, out level))
+                if (int.TryParse(info, out level))
                 {
                     m_iLevel = level;
 

@@ -208,7 +208,7 @@ namespace Screens
                     case (int)OBJECT_TYPE.FAN:
                         int rot1 = loader.FacingDirections[0];
                         loader.FacingDirections.RemoveAt(0);
-                        Vector2 vec = loader.GravityDirections[0];
+                        Vector2 gravDir = loader.GravityDirections[0];
                         loader.GravityDirections.RemoveAt(0);
 
                         m_objects.Add(
@@ -223,17 +223,17 @@ namespace Screens
                         m_objectsGrav.Last().Origin = new Vector2(0, m_objectsGrav.Last().SurfaceScale.Y / 2);
                         // This is the inverse of the sin/-cos pair that SaveLevel writes, so a
                         // beam saved at rotation r reloads pointing the same way.
-                        m_objectsGrav.Last().Rotation = (float)Math.PI / 2 + MathTools.VectorTools.GetAngleFromVector(vec);
+                        m_objectsGrav.Last().Rotation = (float)Math.PI / 2 + MathTools.VectorTools.GetAngleFromVector(gravDir);
                         break;
                     case (int)OBJECT_TYPE.AMMO:
-                        bool randF = loader.AmmoFloating[0];
+                        bool floats = loader.AmmoFloating[0];
                         loader.AmmoFloating.RemoveAt(0);
                         m_objects.Add(
                             TextureContainer.GetSprite("images/spritesheet1",
                             new Rectangle(320, 200, 117, 73), new Vector2(tx, ty), 200));
                         // A floating ammo pickup is shown turned a quarter turn. SaveLevel writes
                         // it back as true whenever the rotation is more than 0.1.
-                        if(randF)
+                        if(floats)
                             m_objects.Last().Rotation += (float)(Math.PI / 2);
                         break;
                     case (int)OBJECT_TYPE.GOAL:

@@ -25,21 +25,20 @@ namespace Screens
 
             for (int i = 0; i < 21; i++)
             {
-                Vector2 pos = new Vector2(RandomGen.GetRand(10, 20), RandomGen.GetRand(10, 20));
-                // The random position and size values are passed into CreatePhysicalRepresentation
-                // and the sprite in that order; the last item becomes a fixed 0-by-400 static
-                // piece.
-                Vector2 scale = new Vector2(RandomGen.GetRand(-500, 500), RandomGen.GetRand(-500, 500));
+                Vector2 size = new Vector2(RandomGen.GetRand(10, 20), RandomGen.GetRand(10, 20));
+                // Each box has a random size and position; the last item becomes a fixed
+                // 1000-by-50 static ledge at (0, 400).
+                Vector2 pos = new Vector2(RandomGen.GetRand(-500, 500), RandomGen.GetRand(-500, 500));
                 if (i == 20)
                 {
-                    scale = new Vector2(0, 400);
-                    pos = new Vector2(1000, 50);
+                    pos = new Vector2(0, 400);
+                    size = new Vector2(1000, 50);
                 }
-                m_objs.Add(PhysicsObjectManager.CreatePhysicalRepresentation(scale, pos, FarseerPhysics.Dynamics.Category.All, true));
-                m_sprs.Add(TextureContainer.GetSprite( "images/whitesquare", scale, RandomGen.GetRand(0, 1000) ));
+                m_objs.Add(PhysicsObjectManager.CreatePhysicalRepresentation(pos, size, FarseerPhysics.Dynamics.Category.All, true));
+                m_sprs.Add(TextureContainer.GetSprite( "images/whitesquare", pos, RandomGen.GetRand(0, 1000) ));
                 m_sprs.Last().Color = new Color(RandomGen.GetRand(0, 1), RandomGen.GetRand(0, 1), RandomGen.GetRand(0,1) );
                 // The sprite is drawn 2 units larger than the size it is given.
-                m_sprs.Last().SurfaceScale = pos + new Vector2( 2, 2 );
+                m_sprs.Last().SurfaceScale = size + new Vector2( 2, 2 );
 
                 if (i == 20)
                 {

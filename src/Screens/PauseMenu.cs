@@ -108,16 +108,16 @@ namespace Screens
             // Items are 40 apart starting at -80, so six items run from -80 to 120.
             for (int i = 0; i < m_text.Count; i++)
             {
-                Color text = Color.Black;
+                Color color = Color.Black;
                 if (i == m_iSelectedIndex)
                 {
-                    text = Color.Lime;
+                    color = Color.Lime;
                 }
                 SceneRenderer.DrawStringCentered(
                     fonts.SmallFont,
                     m_text[i],
                     SceneRenderer.GetCameraPosition() + new Vector2(0, -80 + 40 * i),
-                    text, 20000);
+                    color, 20000);
             }
         }
 
