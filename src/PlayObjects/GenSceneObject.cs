@@ -123,10 +123,8 @@ namespace PlayObjects
                 if (fixtureB.CollisionCategories == PhysicsObjectManager.PlayerCollisionGroup()
                     && m_scene.GetPlayer().RegisterExplosion(fixtureA.Body))
                 {
-                        Vector2 dir = Vector2.Normalize(fixtureB.Body.Position - fixtureA.Body.Position);
                         Vector2 chargeVector = Vector2.Normalize(m_scene.GetPlayer().ChargeVector());
-                        dir = chargeVector;
-                        m_scene.GetPlayer().ApplyImpulse(m_power * (chargeVector + dir) / 2);
+                        m_scene.GetPlayer().ApplyImpulse(m_power * chargeVector);
                 }
 
                 return true;

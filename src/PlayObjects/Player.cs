@@ -384,8 +384,7 @@ namespace PlayObjects
             {
                 for (int i = 0; i < m_objs.Count; i++)
                 {
-                    float k = .01f;
-                    m_objs[i].ApplyImpulse(k * PhysicsObjectManager.Gravity * gameTime.FractionOfSecond);
+                    m_objs[i].ApplyImpulse(.01f * PhysicsObjectManager.Gravity * gameTime.FractionOfSecond);
                 }
             }
             bool bStatic = false;
@@ -668,10 +667,9 @@ namespace PlayObjects
                     // Wraps the timer so it stays bounded during long play.
                     if (m_PupilTimer > 5500)
                         m_PupilTimer -= 5500;
-                    float movedist = 3;
 
                     // Type 0 pupils are shifted 3 units along the head's local X axis.
-                    shift = VectorTools.Rotate(new Vector2(1, 0), m_sprs[1].Rotation) * movedist;
+                    shift = VectorTools.Rotate(new Vector2(1, 0), m_sprs[1].Rotation) * 3;
                 }
                 else
                 {

@@ -372,9 +372,7 @@ namespace PlayObjects
                 m_objects[i].Update(gameTime);
             }
 
-            float velocityApplied = 1;
-
-            PhysicsObjectManager.Update(gameTime, velocityApplied);
+            PhysicsObjectManager.Update(gameTime, 1);
 
             // The camera centre is clamped to stay within the scene's bounds, from 0 to the scene
             // size on each axis.
