@@ -31,7 +31,7 @@ namespace PlayObjects
                 pos, 410);
             m_spr.Alpha = 0.5f;
             m_obj = PhysicsObjectManager.CreatePhysicalRepresentation(pos,
-                new Vector2(64, 64),
+                new Vector2(Tile.WIDTH),
                 Category.All,
                 true);
             m_obj.Static = true;

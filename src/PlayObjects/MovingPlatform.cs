@@ -42,10 +42,10 @@ namespace PlayObjects
                     // Each tile gets its own depth, lower the further right or down it sits.
                     m_spr[x].Add(TextureContainer.GetSprite("images/spritesheet1",
                         new Rectangle(26, 686, 90, 90), 
-                        pos + (new Vector2(x, y) * 64), -pos.X - x - pos.Y - y - 1000f));
+                        pos + (new Vector2(x, y) * Tile.WIDTH), -pos.X - x - pos.Y - y - 1000f));
                     m_obj[x].Add(PhysicsObjectManager.CreatePhysicalRepresentation(
-                        pos + (new Vector2(x, y) * 64),
-                        new Vector2(64,64), Category.All, true));
+                        pos + (new Vector2(x, y) * Tile.WIDTH),
+                        new Vector2(Tile.WIDTH), Category.All, true));
                     m_obj[x][y].RotationalDrag = 100f;
                     m_obj[x][y].GetGeom().BodyType = BodyType.Kinematic;
 
@@ -142,9 +142,9 @@ namespace PlayObjects
                 {
                     // A tile is steered only while it is more than 10 units off target. Otherwise
                     // it keeps its last velocity and its sprite is not re-synced.
-                    if ((desiredPos + new Vector2(x * 64, y * 64) - m_obj[x][y].Position).Length() > 10f)
+                    if ((desiredPos + new Vector2(x, y) * Tile.WIDTH - m_obj[x][y].Position).Length() > 10f)
                     {
-                        Vector2 dir = Vector2.Normalize(desiredPos + new Vector2(x*64, y*64) - m_obj[x][y].Position);
+                        Vector2 dir = Vector2.Normalize(desiredPos + new Vector2(x, y) * Tile.WIDTH - m_obj[x][y].Position);
                         m_obj[x][y].Velocity = speed * dir;
                         m_spr[x][y].Position = m_obj[x][y].Position;
                     }

@@ -36,7 +36,7 @@ namespace PlayObjects
             m_scene = scene;
             // Depth is derived from position so that overlapping tiles draw in a stable order.
             m_spr = TextureContainer.GetSprite("images/spritesheet1", new Rectangle(477, 594, 93, 93), pos, -pos.X - pos.Y);
-            m_obj = PhysicsObjectManager.CreatePhysicalRepresentation(pos, new Vector2(64, 64), Category.All, true);
+            m_obj = PhysicsObjectManager.CreatePhysicalRepresentation(pos, new Vector2(Tile.WIDTH), Category.All, true);
             m_obj.Static = true;
             m_bDisableNext = false;
         }

@@ -69,7 +69,7 @@ namespace PlayObjects
             int iH = reader.ReadInt16();
 
             // Each cell is 64 units, so a 20 by 12 grid gives a scene of 1280 by 768.
-            SceneSize = new Vector2(iW, iH) * 64;
+            SceneSize = new Vector2(iW, iH) * Tile.WIDTH;
 
             // The grid is one byte per cell, stored column by column (all rows of column 0 first),
             // so it holds exactly W*H bytes.
@@ -84,22 +84,22 @@ namespace PlayObjects
                     {
                         if (b == 1)
                         {
-                            TilePositions.Add(new Vector2(i, j) * 64);
+                            TilePositions.Add(new Vector2(i, j) * Tile.WIDTH);
                             TileTypes.Add(0);
                         }
                         else if (b == 2)
                         {
-                            GoalPositions.Add(new Vector2(i, j) * 64);
+                            GoalPositions.Add(new Vector2(i, j) * Tile.WIDTH);
                         }
                         else if (b == 3)
                         {
-                            SpikePositions.Add(new Vector2(i, j) * 64);
+                            SpikePositions.Add(new Vector2(i, j) * Tile.WIDTH);
                         }
                         else
                         {
                             // Codes 4 and above map to tile type b - 3, so code 4 becomes type 1
                             // and code 1 becomes type 0.
-                            TilePositions.Add(new Vector2(i, j) * 64);
+                            TilePositions.Add(new Vector2(i, j) * Tile.WIDTH);
                             TileTypes.Add((byte)(b - 3));
                         }
                     }

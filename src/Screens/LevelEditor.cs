@@ -80,7 +80,7 @@ namespace Screens
             ControlManager.ActiveMenuIndex = 0;
             m_cursor = TextureContainer.GetSprite("images/whitesquare", new Vector2(), 1000);
             m_cursorTile = TextureContainer.GetSprite("images/whitesquare", new Vector2(), 500);
-            m_cursorTile.WidthScale = 64;
+            m_cursorTile.WidthScale = Tile.WIDTH;
             m_cursorTile.Alpha = 0.2f;
 
             m_player = TextureContainer.GetSprite("images/whitesquare", new Vector2(), 1000);
@@ -126,7 +126,7 @@ namespace Screens
                 // Tile sprites and their positions are added in pairs so that both lists keep
                 // matching indices.
                 m_tiles.Add(TextureContainer.GetSprite("images/whitesquare", loader.TilePositions[i], 10));
-                m_tiles.Last().WidthScale = 64;
+                m_tiles.Last().WidthScale = Tile.WIDTH;
                 m_tiles.Last().Color = Color.Blue;
                 if (loader.TileTypes[i] == 1)
                 {
@@ -149,14 +149,14 @@ namespace Screens
             for (int i = 0; i < loader.GoalPositions.Count; i++)
             {
                 m_tiles.Add(TextureContainer.GetSprite("images/whitesquare", loader.GoalPositions[i], 10));
-                m_tiles.Last().WidthScale = 64;
+                m_tiles.Last().WidthScale = Tile.WIDTH;
                 m_tiles.Last().Color = Color.Lime;
                 m_tileLocations.Add(m_tiles.Last().Position);
             }
             for (int i = 0; i < loader.SpikePositions.Count; i++)
             {
                 m_tiles.Add(TextureContainer.GetSprite("images/whitesquare", loader.SpikePositions[i], 10));
-                m_tiles.Last().WidthScale = 64;
+                m_tiles.Last().WidthScale = Tile.WIDTH;
                 m_tiles.Last().Color = Color.Aqua;
                 m_tileLocations.Add(m_tiles.Last().Position);
             }
@@ -253,9 +253,9 @@ namespace Screens
                             new Vector2(tx, ty), 200));
                             // Platform scales are stored in tile units. For example, (3,1) becomes
                             // 192x64 pixels.
-                            m_objects.Last().SurfaceScale = loader.PlatformScales[0] * 64;
+                            m_objects.Last().SurfaceScale = loader.PlatformScales[0] * Tile.WIDTH;
                             m_objects.Last().Color = Color.LightCoral;
-                            m_objects.Last().Origin = -m_objects.Last().SurfaceScale/2 + ( 0.5f * new Vector2(64, 64));
+                            m_objects.Last().Origin = -m_objects.Last().SurfaceScale/2 + ( 0.5f * new Vector2(Tile.WIDTH));
                         m_platformTimers.Add(loader.PlatformTimes[0]);
                         // The ghost marks the platform's destination. It is drawn faded, and its
                         // timer shares its index.
@@ -273,14 +273,14 @@ namespace Screens
                         m_objects.Add(
                             TextureContainer.GetSprite("images/whitesquare",
                             new Vector2(tx, ty), 200));
-                        m_objects.Last().SurfaceScale = new Vector2(1, 1) * 64;
+                        m_objects.Last().SurfaceScale = new Vector2(Tile.WIDTH);
                         m_objects.Last().Color = Color.MistyRose;
                         break;
                     case (int)OBJECT_TYPE.MINIGUN:
                         m_objects.Add(
                             TextureContainer.GetSprite("images/whitesquare",
                             new Vector2(tx, ty), 200));
-                        m_objects.Last().SurfaceScale = new Vector2(1, 1) * 64;
+                        m_objects.Last().SurfaceScale = new Vector2(Tile.WIDTH);
                         m_objects.Last().Color = Color.LightGoldenrodYellow;
 
                         m_firstPhases.Add(loader.PhaseBlockTimer1[0]);
@@ -297,7 +297,7 @@ namespace Screens
                         m_objects.Add(
                             TextureContainer.GetSprite("images/whitesquare",
                             new Vector2(tx, ty), 200));
-                        m_objects.Last().SurfaceScale = new Vector2(1, 1) * 64;
+                        m_objects.Last().SurfaceScale = new Vector2(Tile.WIDTH);
                         m_objects.Last().Color = Color.HotPink;
                         break;
                     default: break;
@@ -431,8 +431,8 @@ namespace Screens
                 {
                     // Size is written in tile units. Abs makes a platform that was shrunk past
                     // zero width still save a positive size.
-                    writer.Write(Math.Abs(m_objects[i].SurfaceScale.X / 64));
-                    writer.Write(Math.Abs(m_objects[i].SurfaceScale.Y / 64));
+                    writer.Write(Math.Abs(m_objects[i].SurfaceScale.X / Tile.WIDTH));
+                    writer.Write(Math.Abs(m_objects[i].SurfaceScale.Y / Tile.WIDTH));
                     // The destination is made relative to the grid in the same way as positions.
                     writer.Write(m_ghostsPlatforms[j].Position.X - minX * m_cursorTile.WidthScale);
                     writer.Write(m_ghostsPlatforms[j].Position.Y - minY * m_cursorTile.WidthScale);
@@ -630,7 +630,7 @@ namespace Screens
 
                     m_cursor = TextureContainer.GetSprite("images/whitesquare", new Vector2(), 1000);
                     m_cursor.Color = Color.LightCoral;
-                    m_cursor.SurfaceScale = new Vector2(64, 64);
+                    m_cursor.SurfaceScale = new Vector2(Tile.WIDTH);
                     tileType = 10;
                 }
                 if (ControlManager.KeyPressed(Keys.F2))
@@ -638,7 +638,7 @@ namespace Screens
                     m_cursor = TextureContainer.GetSprite("images/whitesquare",
                     new Vector2(), 1000);
                     m_cursor.Color = Color.MistyRose;
-                    m_cursor.SurfaceScale = new Vector2(1, 1) * 64;
+                    m_cursor.SurfaceScale = new Vector2(Tile.WIDTH);
                     tileType = 11;
                 }
                 if (ControlManager.KeyPressed(Keys.F3))
@@ -646,7 +646,7 @@ namespace Screens
                     m_cursor = TextureContainer.GetSprite("images/whitesquare",
                         new Vector2(), 1000);
                     m_cursor.Color = Color.LightGoldenrodYellow;
-                    m_cursor.SurfaceScale = new Vector2(1, 1) * 64;
+                    m_cursor.SurfaceScale = new Vector2(Tile.WIDTH);
                     tileType = 12;
                 }
                 if (ControlManager.KeyPressed(Keys.F4))
@@ -654,7 +654,7 @@ namespace Screens
                     m_cursor = TextureContainer.GetSprite("images/whitesquare",
                         new Vector2(), 1000);
                     m_cursor.Color = Color.HotPink;
-                    m_cursor.SurfaceScale = new Vector2(1, 1) * 64;
+                    m_cursor.SurfaceScale = new Vector2(Tile.WIDTH);
                     tileType = 13;
                 }
                 if (ControlManager.KeyPressed(Keys.F5))
@@ -692,38 +692,38 @@ namespace Screens
                         // Acts on the most recently placed platform only, if there is one.
                         if (m_ghostsPlatforms.Count > 0 && ControlManager.KeyPressed(Keys.Left))
                         {
-                            m_ghostsPlatforms.Last().Position += new Vector2(-64, 0);
+                            m_ghostsPlatforms.Last().Position += new Vector2(-Tile.WIDTH, 0);
                         }
                         if (m_ghostsPlatforms.Count > 0 && ControlManager.KeyPressed(Keys.Right))
                         {
-                            m_ghostsPlatforms.Last().Position += new Vector2(64, 0);
+                            m_ghostsPlatforms.Last().Position += new Vector2(Tile.WIDTH, 0);
                         }
                         if (m_ghostsPlatforms.Count > 0 && ControlManager.KeyPressed(Keys.Up))
                         {
-                            m_ghostsPlatforms.Last().Position += new Vector2(0, -64);
+                            m_ghostsPlatforms.Last().Position += new Vector2(0, -Tile.WIDTH);
                         }
                         if (m_ghostsPlatforms.Count > 0 && ControlManager.KeyPressed(Keys.Down))
                         {
-                            m_ghostsPlatforms.Last().Position += new Vector2(0, 64);
+                            m_ghostsPlatforms.Last().Position += new Vector2(0, Tile.WIDTH);
                         }
                     }
                     else
                     {
                         if (ControlManager.KeyPressed(Keys.Left))
                         {
-                            m_cursor.SurfaceScale += new Vector2(-64, 0);
+                            m_cursor.SurfaceScale += new Vector2(-Tile.WIDTH, 0);
                         }
                         if (ControlManager.KeyPressed(Keys.Right))
                         {
-                            m_cursor.SurfaceScale += new Vector2(64, 0);
+                            m_cursor.SurfaceScale += new Vector2(Tile.WIDTH, 0);
                         }
                         if (ControlManager.KeyPressed(Keys.Up))
                         {
-                            m_cursor.SurfaceScale += new Vector2(0, -64);
+                            m_cursor.SurfaceScale += new Vector2(0, -Tile.WIDTH);
                         }
                         if (ControlManager.KeyPressed(Keys.Down))
                         {
-                            m_cursor.SurfaceScale += new Vector2(0, 64);
+                            m_cursor.SurfaceScale += new Vector2(0, Tile.WIDTH);
                         }
 
                     }
@@ -737,7 +737,7 @@ namespace Screens
                     }
                     // Offsets the origin so that resizing grows from the clicked cell. For
                     // example, 192x64 gives an origin of (-64,0).
-                    m_cursor.Origin = -m_cursor.SurfaceScale / 2 + (0.5f * new Vector2(64, 64));
+                    m_cursor.Origin = -m_cursor.SurfaceScale / 2 + (0.5f * new Vector2(Tile.WIDTH));
                 }
                 else
                 {
