@@ -80,11 +80,9 @@ namespace BlowMeUp
         public static void PlayChickenSound()
         {
             // Even off cooldown, a chicken sound plays only on a random 0 from GetRandInt(0, 3),
-            // about one call in three if the upper bound is exclusive, as the list indexing below
-            // implies.
+            // one call in three.
             if (m_chickenTimer <= 0 && RandomGen.GetRandInt(0, 3) == 0)
             {
-                // GetRandInt(0, Count) is used as an index, so its upper bound must be exclusive.
                 SoundManager.AddSoundToPlay(m_chickens[RandomGen.GetRandInt(0, m_chickens.Count)], 2.0f, 0f, 0);
                 m_chickenTimer = 100;
             }
@@ -107,7 +105,7 @@ namespace BlowMeUp
         {
             if (m_explosionsTimer <= 0)
             {
-                // Last argument 40 against 0 for the others.
+                // The explosion plays 40 ms late; the other sounds play at once.
                 SoundManager.AddSoundToPlay(m_explosions[RandomGen.GetRandInt(0, m_explosions.Count)], 1.0f, 0f, 40);
                 m_explosionsTimer = 500;
             }

@@ -74,8 +74,7 @@ namespace BlowMeUp
         public static bool IsLevelUnlocked( int i)
         {
             // Level i unlocks once level i-1 has a stored score above zero; the Count check guards
-            // the index. Example: scores [350, -1] unlock levels 1 and 2 but not level 3... no,
-            // level 2 needs score[1] > 0, so only levels 0 and 1 open.
+            // the index. Example: scores [350, -1] unlock levels 0 and 1 only.
             return (i == 0 || ( m_LevelScores.Count >= i && m_LevelScores[i - 1] > 0));
         }
 

@@ -39,7 +39,7 @@ namespace PlayObjects
         /// </summary>
         public bool CollisionResponse(Fixture fixtureA, Fixture fixtureB, Contact contact)
         {
-            // Collission response
+            // Collision response
             return true;
         }
 

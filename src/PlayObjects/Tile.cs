@@ -11,7 +11,7 @@ namespace PlayObjects
     // Tile that sits behind player and other objects, and has its corners cleared by blood to show the layer below.
     public class Tile
     {
-        //Size of tile, in map coorinates.
+        //Size of tile, in map coordinates.
         public const int WIDTH = 64;
 
         // Tile sprite.
@@ -31,7 +31,7 @@ namespace PlayObjects
         /// </summary>
         private int m_specialType;
 
-        // Constructor, given position in map coordinatees.
+        // Constructor, given position in map coordinates.
         public Tile(Vector2 pos, int specialType)
         {
             m_specialType = specialType;
